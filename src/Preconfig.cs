@@ -124,7 +124,7 @@ namespace PatchProgram
         /// no instance has that property, and an empty string when the query throws. Callers
         /// compare against this text as it is.
         /// </summary>
-        public string GetOSArchitecture()
+        public static string GetOSArchitecture()
         {
             Extension.ToLog("GetOSArchitecture() Execution started");
             System.Management.ManagementClass mc = null;

@@ -543,12 +543,12 @@ namespace PatchProgram
                         if (!iniFile.OpenIni(target, true, ref strerrormsg))
                             throw new ApplicationException(strerrormsg);
 
-                        // SaveAlways and SaveIfNotExists take the same path and both write the
+                        // AlwaysAdd and UpdateOnly take the same path and both write the
                         // value. Any other rule throws.
                         switch (setting.Rule)
                         {
-                            case SettingsRules.SaveAlways:
-                            case SettingsRules.SaveIfNotExists:
+                            case SettingsRules.AlwaysAdd:
+                            case SettingsRules.UpdateOnly:
                                 iniFile.SaveSetting(setting.Section, setting.Name, setting.Value);
                                 break;
 
@@ -582,8 +582,8 @@ namespace PatchProgram
 
                         switch (setting.Rule)
                         {
-                            case SettingsRules.SaveAlways:
-                            case SettingsRules.SaveIfNotExists:
+                            case SettingsRules.AlwaysAdd:
+                            case SettingsRules.UpdateOnly:
                                 XMLExeConfig.XMLSaveConfigProperty(doc, setting.Name, setting.Value);
                                 break;
 
