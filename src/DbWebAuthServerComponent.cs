@@ -147,7 +147,7 @@ namespace PatchProgram
 
         public void LoadFromXML()
         {
-            LoadFromXML("DbWebAuth");
+            LoadFromXML("WebAuth");
         }
     }
 }
