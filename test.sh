@@ -14,7 +14,7 @@ dotnet build PatchProgram.sln -nologo -v q
 
 runner=$(ls -d "${NUGET_PACKAGES:-$HOME/.nuget/packages}"/xunit.runner.console/2.9.3/tools/net48)/xunit.console.exe
 set +e
-MONO_IOMAP=all xvfb-run -a mono "$runner" tests/PatchProgram.Tests/bin/Debug/net48/PatchProgram.Tests.dll | tee /tmp/patchprogram-tests.log
+MONO_IOMAP=all xvfb-run -a mono "$runner" tests/PatchProgram.Tests/bin/Debug/net48/PatchProgram.Tests.dll -noshadow | tee /tmp/patchprogram-tests.log
 status=${PIPESTATUS[0]}
 set -e
 summary=$(grep -o 'Total: [0-9]*, Errors: [0-9]*, Failed: [0-9]*' /tmp/patchprogram-tests.log | tail -1)
