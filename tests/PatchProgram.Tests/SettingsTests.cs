@@ -36,6 +36,23 @@ namespace PatchProgram.Tests
             Assert.Equal("2", settings[0].Attributes["value"].Value);
         }
 
+        [Fact]
+        public void ASettingMissingFromAnAppSettingsFileIsAdded()
+        {
+            string root = Scratch.NewFolder();
+            File.WriteAllText(Path.Combine(root, "client.exe.config"), "<configuration><startup /></configuration>");
+            File.WriteAllText(Path.Combine(root, "UpgradeManifest.xml"), Scratch.Manifest("Client",
+                Setting("appsettings", "client.exe.config", "", "Server", "archive", "AlwaysAdd")));
+
+            UpgradeManifestProcessor processor = new UpgradeManifestProcessor(root, Path.Combine(root, "UpgradeManifest.xml"));
+            processor.LogMessageGenerated += message => { };
+
+            Assert.True(processor.Process("Client", root, new Dictionary<string, string>()));
+            XmlDocument config = new XmlDocument();
+            config.Load(Path.Combine(root, "client.exe.config"));
+            Assert.Equal("archive", config.SelectSingleNode("/configuration/appSettings/add[@key='Server']/@value").Value);
+        }
+
         private static string Setting(string type, string file, string section, string name, string value, string rule)
         {
             return "<UpgradeSetting><ConfigType>" + type + "</ConfigType><File>" + file + "</File><Section>" + section + "</Section><Name>" + name
