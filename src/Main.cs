@@ -281,10 +281,11 @@ namespace PatchProgram
                         continue;
 
                     case frmUpdateErrorPrompt.UserActions.Abort:
-                        foreach (KeyValuePair<string, string> backup in backups)
+                        // Last to first, so the earliest backup of a folder, taken before any change, stands.
+                        for (int i = backups.Count - 1; i >= 0; i--)
                         {
-                            CommonFunctions.CopyAll(new DirectoryInfo(backup.Key), new DirectoryInfo(backup.Value));
-                            CoreComponent.AddProgressMessage("Restored " + backup.Value + " from " + backup.Key);
+                            CommonFunctions.CopyAll(new DirectoryInfo(backups[i].Key), new DirectoryInfo(backups[i].Value));
+                            CoreComponent.AddProgressMessage("Restored " + backups[i].Value + " from " + backups[i].Key);
                         }
                         CoreComponent.AddProgressMessage("Update aborted");
                         return false;

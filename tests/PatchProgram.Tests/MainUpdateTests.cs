@@ -72,19 +72,27 @@ namespace PatchProgram.Tests
             string dist = Scratch.NewFolder();
             string home = Directory.CreateDirectory(Path.Combine(dist, "home")).FullName;
             File.WriteAllText(Path.Combine(home, "keep.txt"), "kept");
+            File.WriteAllText(Path.Combine(home, "app.txt"), "v1");
+            Directory.CreateDirectory(Path.Combine(dist, "Patch"));
+            File.WriteAllText(Path.Combine(dist, "Patch", "app.txt"), "v2");
             File.WriteAllText(Path.Combine(dist, "CurrentSettings.xml"), Settings(home, ""));
-            File.WriteAllText(Path.Combine(dist, "UpgradeManifest.xml"), Scratch.Manifest("DbArchive",
+            // Both components go to the same folder; the second fails after the first has changed it.
+            XDocument manifest = XDocument.Parse(Scratch.Manifest("DbArchive",
                 "<UpgradeDelete><Location>keep.txt</Location><Type>File</Type></UpgradeDelete>",
-                "<UpgradeCopy><From>Patch\\missing.txt</From><To></To><Type>File</Type><Rule>CopyAlways</Rule></UpgradeCopy>"));
+                "<UpgradeCopy><From>Patch\\app.txt</From><To>%SERVICEDIR%</To><Type>File</Type><Rule>CopyAlways</Rule></UpgradeCopy>"));
+            manifest.Root.Element("Components").Add(XDocument.Parse(Scratch.Manifest("CacheClean",
+                "<UpgradeCopy><From>Patch\\missing.txt</From><To></To><Type>File</Type><Rule>CopyAlways</Rule></UpgradeCopy>")).Descendants("UpgradeComponent"));
+            manifest.Save(Path.Combine(dist, "UpgradeManifest.xml"));
 
             using (AnsweredMain main = new AnsweredMain())
             {
                 main.LoadSettings(dist);
                 Assert.False(main.RunUpdate());
-                Assert.Equal(new[] { "Problems were encountered on attempting to update DbArchive" }, main.Headers);
+                Assert.Equal(new[] { "Problems were encountered on attempting to update CacheClean" }, main.Headers);
             }
 
             Assert.Equal("kept", File.ReadAllText(Path.Combine(home, "keep.txt")));
+            Assert.Equal("v1", File.ReadAllText(Path.Combine(home, "app.txt")));
         }
 
         [Fact]
