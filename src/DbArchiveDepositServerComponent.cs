@@ -248,7 +248,7 @@ namespace PatchProgram {
                             usrnm = (string)r.Element("ArchiveUsername") ?? "",
                             usrpwd = (string)r.Element("ArchivePassword") ?? "",
                             depositdir = (string)r.Element("DepositFolder") ?? "",
-                            pollintvl = (string)r.Element("PollInterval") ?? ""
+                            pollintvl = (string)r.Element("PollTime") ?? ""
                         };
             // Only the first DbaDepServer element is read, because of the break below. An empty or
             // missing value leaves the current field value in place rather than clearing it.

@@ -111,6 +111,7 @@ namespace PatchProgram.Tests
                 "<DbLogin><Installed>true</Installed></DbLogin>"
                 + "<DbAuthorise><WebAuth><Server>authhost</Server></WebAuth></DbAuthorise>").Replace(
                 "</DbArchive>", "<CacheClean><ArchivePollTime>7</ArchivePollTime><Server>archivehost</Server></CacheClean>"
+                + "<DbaDepServer><PollTime>30</PollTime></DbaDepServer>"
                 + "<WebQueryConfiguration><ServerType>Apache</ServerType><ApacheLocation overriden=\"false\">" + apache + "</ApacheLocation>"
                 + "<ApacheWebServerLocation overriden=\"false\">http://web:80</ApacheWebServerLocation><HtdocsLocation overriden=\"false\">" + htdocs
                 + "</HtdocsLocation><WebQLoginPort>31400</WebQLoginPort><Selected>true</Selected><Available>true</Available><Installed>false</Installed>"
@@ -131,6 +132,7 @@ namespace PatchProgram.Tests
             Assert.Equal("true", (string)saved.Descendants("DbLogin").Single().Element("Installed"));
             Assert.Equal("7", (string)saved.Descendants("CacheClean").Single().Element("ArchivePollTime"));
             Assert.Equal("archivehost", (string)saved.Descendants("CacheClean").Single().Element("Server"));
+            Assert.Equal("30", (string)saved.Descendants("DbaDepServer").Single().Element("PollTime"));
             Assert.Equal("authhost", (string)saved.Descendants("WebAuth").Single().Element("Server"));
             Assert.Equal("true", (string)saved.Descendants("FailedEntryManager").Single().Element("Selected"));
             XElement webquery = saved.Descendants("WebQueryConfiguration").Single();
