@@ -22,7 +22,6 @@ namespace PatchProgram
         public string webautharchiveserver = "authserver.example";
 
         public string authserver = "authserver.example";
-        public string servername = "authserver.example";
         public string documentroot = @"C:\JALVERIA\WebAuthRoot";
         public string homedir = @"C:\V1Home";
 
