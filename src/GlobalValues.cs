@@ -184,7 +184,7 @@ namespace PatchProgram
                               HttpdConf = (string)f.Element("HttpdConf") ?? "",
                               UseApache = (string)f.Element("UseApache") ?? "",
                               WebServerLocation = (string)f.Element("WebServerLocation") ?? "",
-                              WebServerLocationDirty =(string)f.Element("WebServerLocation").Attribute("overriden") ?? "",
+                              WebServerLocationDirty =(string)f.Element("WebServerLocation")?.Attribute("overriden") ?? "",
                               AbbyyInstallDir = (string)f.Element("AbbyyInstallDir"),                           
                               AbbyySelfExtractor = (string)f.Element("AbbyySelfExtractor"),                         
                               AbbyyProductID = (string)f.Element("AbbyyProductID"),                           

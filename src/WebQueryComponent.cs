@@ -127,9 +127,9 @@ namespace PatchProgram
             {
                 Thread.Sleep(300);
 
-                // The host URL saved to the registry and written into DbWebQ.ini always uses port
-                // 8081, whatever portnum holds.
-                server = "http://" + servername + ":8081";
+                // The host URL saved to the registry and written into DbWebQ.ini uses the site's
+                // port, portnum.
+                server = "http://" + servername + ":" + portnum;
 
                 // An existing site folder stops the install before anything is written; it returns
                 // true with installed still false, so nothing in the settings XML changes.
@@ -185,9 +185,9 @@ namespace PatchProgram
                             UseShellExecute = false,
                             CreateNoWindow = true
                         };
-                        // The batch file is started but not waited for, so site creation can still
-                        // be running while the files below are copied; the sleeps are only delays.
-                        Process.Start(psi);
+                        // The batch file is waited for, so the site exists before the files below
+                        // are copied and before the batch file is deleted.
+                        Process.Start(psi).WaitForExit();
 
                         Thread.Sleep(300);
                         CoreComponent.ProgressUpdate(30, "DbWeb Query Install");
@@ -391,7 +391,7 @@ namespace PatchProgram
                             UseShellExecute = false,
                             CreateNoWindow = true
                         };
-                        Process.Start(psi);
+                        Process.Start(psi).WaitForExit();
 
                         Thread.Sleep(300);
                         CoreComponent.ProgressUpdate(90, "DbWeb Query Install");
@@ -698,11 +698,11 @@ namespace PatchProgram
                 WebQLoginPort = (string)r.Element("WebQLoginPort") ?? "",
                 ApacheArchiveTag = (string)r.Element("ApacheArchiveTag") ?? "",
                 ApacheLocation = (string)r.Element("ApacheLocation") ?? "",
-                ApacheLocationDirty = (string)r.Element("ApacheLocation").Attribute("overriden") ?? "",
+                ApacheLocationDirty = (string)r.Element("ApacheLocation")?.Attribute("overriden") ?? "",
                 ApacheWebServerLocation = (string)r.Element("ApacheWebServerLocation") ?? "",
-                ApacheWebServerLocationDirty = (string)r.Element("ApacheWebServerLocation").Attribute("overriden") ?? "",
+                ApacheWebServerLocationDirty = (string)r.Element("ApacheWebServerLocation")?.Attribute("overriden") ?? "",
                 HtdocsLocation = (string)r.Element("HtdocsLocation") ?? "",
-                HtdocsLocationDirty = (string)r.Element("HtdocsLocation").Attribute("overriden") ?? "",
+                HtdocsLocationDirty = (string)r.Element("HtdocsLocation")?.Attribute("overriden") ?? "",
                 InetPubLocation = (string)r.Element("InetPubLocation") ?? "",
 
                 ISSArchiveTag = (string)r.Element("ISSArchiveTag") ?? "",

@@ -47,7 +47,8 @@ namespace PatchProgram.Tests
             Directory.CreateDirectory(Path.Combine(dist, "Patch", "lib"));
             File.WriteAllText(Path.Combine(dist, "Patch", "app.txt"), "v2");
             File.WriteAllText(Path.Combine(dist, "Patch", "lib", "a.dll"), "lib");
-            File.WriteAllText(Path.Combine(dist, "CurrentSettings.xml"), Settings(home, ""));
+            // No WebServerLocation: the global settings keep that default.
+            File.WriteAllText(Path.Combine(dist, "CurrentSettings.xml"), Settings(home, "").Replace("<WebServerLocation overriden=\"false\">elsewhere</WebServerLocation>", ""));
             File.WriteAllText(Path.Combine(dist, "UpgradeManifest.xml"), Scratch.Manifest("DbArchive",
                 "<UpgradeDelete><Location>%SERVICEDIR%\\obsolete.txt</Location><Type>File</Type></UpgradeDelete>",
                 "<UpgradeCopy><From>Patch\\app.txt</From><To>%SERVICEDIR%</To><Type>File</Type><Rule>CopyAlways</Rule></UpgradeCopy>",
@@ -139,6 +140,31 @@ namespace PatchProgram.Tests
             Assert.Equal("31400", (string)webquery.Element("WebQLoginPort"));
             Assert.Equal("true", (string)webquery.Element("Installed"));
             Assert.Contains("DbWebQWebHost=http://web", File.ReadAllLines(Path.Combine(apache, "DbWebQ.ini")));
+        }
+
+        [Fact]
+        public void AnIISInstallGivesTheSitesPortInItsHostURL()
+        {
+            string dist = Scratch.NewFolder();
+            string home = Directory.CreateDirectory(Path.Combine(dist, "home")).FullName;
+            string inetpub = Path.Combine(dist, "inetpub");
+            Directory.CreateDirectory(Path.Combine(dist, "DbArchive", "webquery", "cgi-bin"));
+            Directory.CreateDirectory(Path.Combine(dist, "DbArchive", "webquery", "htdocs"));
+            // An IIS configuration, with none of the Apache elements.
+            File.WriteAllText(Path.Combine(dist, "CurrentSettings.xml"), Settings(home, "").Replace(
+                "</DbArchive>", "<WebQueryConfiguration><ServerType>ISS</ServerType><InetPubLocation>" + inetpub + "</InetPubLocation>"
+                + "<IssWebName>dbwebq</IssWebName><IssPortNum>8085</IssPortNum><Server>webhost</Server>"
+                + "<Selected>true</Selected><Available>true</Available><Installed>false</Installed></WebQueryConfiguration></DbArchive>").Replace(
+                ">elsewhere<", ">" + Environment.MachineName + "<"));
+            File.WriteAllText(Path.Combine(dist, "UpgradeManifest.xml"), Scratch.Manifest("DbArchive"));
+
+            using (AnsweredMain main = new AnsweredMain())
+            {
+                main.LoadSettings(dist);
+                Assert.True(main.RunUpdate());
+            }
+
+            Assert.Contains("DbWebQWebHost=http://webhost:8085", File.ReadAllLines(Path.Combine(inetpub, "wwwroot", "dbwebq", "DbWebQ.ini")));
         }
 
         [Fact]
