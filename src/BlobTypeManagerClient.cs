@@ -10,12 +10,9 @@ namespace PatchProgram
     public class BlobTypeManagerClient : CoreComponent
     {
 
-        /// <summary>
-        /// The Available element is written from selected, not from available.
-        /// </summary>
         public bool GenerateClientXML()
         {
-            updatedoc.Element("iManager").Element("ClientComponent").Add(new XElement(internalname, new XElement("Selected", selected), new XElement("Available", selected), new XElement("Installed", installed)));
+            updatedoc.Element("iManager").Element("ClientComponent").Add(new XElement(internalname, new XElement("Selected", selected), new XElement("Available", available), new XElement("Installed", installed)));
             return true;
         }
 

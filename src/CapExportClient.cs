@@ -16,7 +16,7 @@ namespace PatchProgram
         /// </summary>
         public bool GenerateClientXML()
         {
-            updatedoc.Element("iManager").Element("ClientComponent").Add(new XElement(internalname, new XElement("Selected", selected), new XElement("Available", selected), new XElement("Installed", installed)));
+            updatedoc.Element("iManager").Element("ClientComponent").Add(new XElement(internalname, new XElement("Selected", selected), new XElement("Available", available), new XElement("Installed", installed)));
             return true;
         }
 

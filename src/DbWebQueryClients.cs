@@ -20,7 +20,7 @@ namespace PatchProgram
         {
             // Appends this component's state under iManager/ClientComponent. Element returns null
             // when that path is absent, and the Add then throws.
-            updatedoc.Element("iManager").Element("ClientComponent").Add(new XElement(internalname, new XElement("Selected", selected), new XElement("Available", selected), new XElement("Installed", installed)));
+            updatedoc.Element("iManager").Element("ClientComponent").Add(new XElement(internalname, new XElement("Selected", selected), new XElement("Available", available), new XElement("Installed", installed)));
             return true;
         }
 

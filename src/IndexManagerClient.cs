@@ -16,14 +16,12 @@ namespace PatchProgram
         public string internalname = "IndexManager"; 
         public bool GenerateClientXML()
         {
-            // Available is written from selected, not from available, so both nodes always hold
-            // the same value.
             updatedoc.Element("iManager").Element("ClientComponent")
             .Add
                 (
                     new XElement(internalname,
                         new XElement("Selected", selected),
-                        new XElement("Available", selected),
+                        new XElement("Available", available),
                         new XElement("Installed", installed)
                     )
                 );

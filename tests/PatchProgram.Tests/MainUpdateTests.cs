@@ -118,7 +118,8 @@ namespace PatchProgram.Tests
                 + "</HtdocsLocation><WebQLoginPort>31400</WebQLoginPort><Selected>true</Selected><Available>true</Available><Installed>false</Installed>"
                 + "</WebQueryConfiguration></DbArchive>").Replace(
                 ">elsewhere<", ">" + Environment.MachineName + "<").Replace(
-                "<ClientComponent />", "<ClientComponent><FailedEntryManager><Selected>true</Selected></FailedEntryManager></ClientComponent>"));
+                "<ClientComponent />", "<ClientComponent><FailedEntryManager><Selected>true</Selected></FailedEntryManager>"
+                + "<IndexManager><Selected>true</Selected><Available>false</Available></IndexManager></ClientComponent>"));
             File.WriteAllText(Path.Combine(dist, "UpgradeManifest.xml"), Scratch.Manifest("DbArchive"));
 
             using (AnsweredMain main = new AnsweredMain())
@@ -136,6 +137,7 @@ namespace PatchProgram.Tests
             Assert.Equal("30", (string)saved.Descendants("DbaDepServer").Single().Element("PollTime"));
             Assert.Equal("authhost", (string)saved.Descendants("WebAuth").Single().Element("Server"));
             Assert.Equal("true", (string)saved.Descendants("FailedEntryManager").Single().Element("Selected"));
+            Assert.Equal("false", (string)saved.Descendants("IndexManager").Single().Element("Available"));
             XElement webquery = saved.Descendants("WebQueryConfiguration").Single();
             Assert.Equal("31400", (string)webquery.Element("WebQLoginPort"));
             Assert.Equal("true", (string)webquery.Element("Installed"));
