@@ -53,8 +53,8 @@ namespace PatchProgram
 
 
         /// <summary>
-        /// Returns true on every path, including when the component is skipped or is meant for
-        /// another machine; the outcome is reported only through progress messages.
+        /// Returns true when the component is skipped or is meant for another machine, and false
+        /// when its files cannot be copied; the outcome is also reported through progress messages.
         /// </summary>
         public bool InstallMe()
         {
@@ -76,6 +76,7 @@ namespace PatchProgram
                 {
                     RegistryKey archsettings = null;
                     archsettings = Registry.CurrentUser.CreateSubKey(@"SOFTWARE\ExampleSoft\iManager\Settings");
+                    archsettings.Close();
                     // Existing files are overwritten, so a rerun restores the page template with
                     // its empty placeholders before they are filled again.
                     File.Copy(installation + @"\Clients\DbAuthorise WebClient\DbAuthorise_img.png", documentroot + @"\DbAuthorise_img.png", true);
@@ -86,6 +87,7 @@ namespace PatchProgram
                 catch
                 {
                     AddProgressMessage("ERROR: cannot locate required files for DbWebAuth installation");
+                    return false;
                 }
 
                 // Resets the attributes so a read-only page can still be rewritten by the
@@ -98,12 +100,11 @@ namespace PatchProgram
                 // Each replacement only matches an attribute still holding value="", so a page
                 // that is already filled is left unchanged. With the defaults, AuthPort is filled
                 // from 31420 and ArchivePort from 31417.
-                File.WriteAllText(iii, File.ReadAllText(iii).Replace("\"AuthServer\" value=\"\"", "\"AuthServer\" value=" + CommonFunctions.Quote(webautharchiveserver)));
+                File.WriteAllText(iii, File.ReadAllText(iii).Replace("\"AuthServer\" value=\"\"", "\"AuthServer\" value=" + CommonFunctions.Quote(authserver)));
                 iii = documentroot + @"\DbWebAuth.html";
                 File.WriteAllText(iii, File.ReadAllText(iii).Replace("\"AuthPort\" value=\"\"", "\"AuthPort\" value=" + CommonFunctions.Quote(authport.ToString())));
                 iii = documentroot + @"\DbWebAuth.html";
-                // ArchiveServer is filled from webautharchiveserver, the same value used for
-                // AuthServer.
+                // ArchiveServer is filled from webautharchiveserver, AuthServer from authserver.
                 File.WriteAllText(iii, File.ReadAllText(iii).Replace("\"ArchiveServer\" value=\"\"", "\"ArchiveServer\" value=" + CommonFunctions.Quote(webautharchiveserver)));
                 iii = documentroot + @"\DbWebAuth.html";
                 File.WriteAllText(iii, File.ReadAllText(iii).Replace("\"ArchivePort\" value=\"\"", "\"ArchivePort\" value=" + CommonFunctions.Quote(archiveport.ToString())));
