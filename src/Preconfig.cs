@@ -197,7 +197,7 @@ namespace PatchProgram
                         string currdir;
 
                         currdir = System.Environment.CurrentDirectory;
-                        System.IO.File.Copy(currdir + "\\Styles\\Sage", @"C:\Program Files\Common Files\ElviRa Shared\Styles\Current", true);
+                        System.IO.File.Copy(currdir + "\\Styles\\Sage", @"C:\Program Files\Common Files\ElviRa Shared\Styles\Current\forms.vssf", true);
                     }
 
                     ProgressBar1.Value = 30;
@@ -212,9 +212,11 @@ namespace PatchProgram
                     RegistryKey hkcu = Microsoft.Win32.Registry.CurrentUser;
                     RegistryKey key = hkcu.CreateSubKey(@"Software\ElviRa\Style");
                     key.SetValue("Style", @"Current");
+                    key.Close();
                     hkcu = Microsoft.Win32.Registry.CurrentUser;
                     key = hkcu.CreateSubKey(@"Software\ElviRa\Style");
                     key.SetValue("StylePath", @"C:\Program Files\Common Files\ElviRa Shared\Styles");
+                    key.Close();
 
                     ProgressBar1.Value = 60;
                     this.Update();
@@ -262,7 +264,7 @@ namespace PatchProgram
                     {
                         string currdir;
                         currdir = System.Environment.CurrentDirectory;
-                        System.IO.File.Copy(currdir + "\\Styles\\Sage", @"C:\Program Files (x86)\Common Files\ElviRa Shared\Styles\Current", true);
+                        System.IO.File.Copy(currdir + "\\Styles\\Sage", @"C:\Program Files (x86)\Common Files\ElviRa Shared\Styles\Current\forms.vssf", true);
                     }
 
                     ProgressBar1.Value = 30;
@@ -274,9 +276,11 @@ namespace PatchProgram
                     RegistryKey hkcu = Microsoft.Win32.Registry.CurrentUser;
                     RegistryKey key = hkcu.CreateSubKey(@"Software\ElviRa\Style");
                     key.SetValue("Style", @"Current");
+                    key.Close();
                     hkcu = Microsoft.Win32.Registry.CurrentUser;
                     key = hkcu.CreateSubKey(@"Software\ElviRa\Style");
                     key.SetValue("StylePath", @"C:\Program Files (x86)\Common Files\ElviRa Shared\Styles");
+                    key.Close();
 
                     ProgressBar1.Value = 60;
                     this.Update();
