@@ -255,9 +255,9 @@ namespace PatchProgram
             }
 
             /// <summary>
-            /// Runs msiexec hidden and blocks until it exits. False is returned only when starting
-            /// or waiting throws, with the exception text in strerrmsg; the exit code does not
-            /// change the result.
+            /// Runs msiexec hidden and blocks until it exits. False is returned when starting or
+            /// waiting throws, with the exception text in strerrmsg, or when msiexec exits with a
+            /// code other than 0 or 3010 (installed, restart needed), with that code in strerrmsg.
             /// </summary>
             public static bool ExecuteMsi(string args, ref string strerrmsg)
             {
@@ -278,7 +278,13 @@ namespace PatchProgram
             process.WaitForExit();
         Console.WriteLine("MSI Done.....");
                     int exitcode = process.ExitCode;
+                    process.Close();
 
+                    if (exitcode != 0 && exitcode != 3010)
+                    {
+                        strerrmsg = "msiexec exited with code " + exitcode;
+                        return false;
+                    }
                     return true;
                 }
                 catch (Exception e)
@@ -629,7 +635,8 @@ namespace PatchProgram
                     else
                     {
                         LogMessageGenerated(string.Format("About to delete directory {0}", target));
-                        DeleteFolder(target);
+                        if (!DeleteFolder(target) && Directory.Exists(target))
+                            throw new ApplicationException("Failed to delete directory " + target);
                     }
 
                 }
@@ -762,8 +769,9 @@ namespace PatchProgram
                             else
                             {
                                 LogMessageGenerated(string.Format("About to copy directory to {0}", target));
-                                UpgradeManifestProcessor.CopyAll(new DirectoryInfo(source),
-                                                                 new DirectoryInfo(target));
+                                if (!UpgradeManifestProcessor.CopyAll(new DirectoryInfo(source),
+                                                                      new DirectoryInfo(target)))
+                                    throw new ApplicationException("Failed to copy directory to " + target);
                             }
                             break;
                         // CopyIfNew has no action here, so the item is not copied.
@@ -790,8 +798,9 @@ namespace PatchProgram
                                     {
                                         
                                         LogMessageGenerated(string.Format("About to copy directory to {0}", target));
-                                        UpgradeManifestProcessor.CopyAll(new DirectoryInfo(source),
-                                                                         new DirectoryInfo(target));
+                                        if (!UpgradeManifestProcessor.CopyAll(new DirectoryInfo(source),
+                                                                              new DirectoryInfo(target)))
+                                            throw new ApplicationException("Failed to copy directory to " + target);
                                     }
                             }
                             break;

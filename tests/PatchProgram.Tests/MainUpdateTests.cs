@@ -74,15 +74,18 @@ namespace PatchProgram.Tests
             string home = Directory.CreateDirectory(Path.Combine(dist, "home")).FullName;
             File.WriteAllText(Path.Combine(home, "keep.txt"), "kept");
             File.WriteAllText(Path.Combine(home, "app.txt"), "v1");
-            Directory.CreateDirectory(Path.Combine(dist, "Patch"));
+            File.WriteAllText(Path.Combine(Directory.CreateDirectory(Path.Combine(home, "lib")).FullName, "sub"), "a file");
+            Directory.CreateDirectory(Path.Combine(dist, "Patch", "lib", "sub"));
             File.WriteAllText(Path.Combine(dist, "Patch", "app.txt"), "v2");
+            File.WriteAllText(Path.Combine(dist, "Patch", "lib", "sub", "a.dll"), "lib");
             File.WriteAllText(Path.Combine(dist, "CurrentSettings.xml"), Settings(home, ""));
-            // Both components go to the same folder; the second fails after the first has changed it.
+            // Both components go to the same folder; the second fails after the first has changed it,
+            // as a file in the way of the folder sub leaves its folder copy incomplete.
             XDocument manifest = XDocument.Parse(Scratch.Manifest("DbArchive",
                 "<UpgradeDelete><Location>keep.txt</Location><Type>File</Type></UpgradeDelete>",
                 "<UpgradeCopy><From>Patch\\app.txt</From><To>%SERVICEDIR%</To><Type>File</Type><Rule>CopyAlways</Rule></UpgradeCopy>"));
             manifest.Root.Element("Components").Add(XDocument.Parse(Scratch.Manifest("CacheClean",
-                "<UpgradeCopy><From>Patch\\missing.txt</From><To></To><Type>File</Type><Rule>CopyAlways</Rule></UpgradeCopy>")).Descendants("UpgradeComponent"));
+                "<UpgradeCopy><From>Patch\\lib</From><To>lib</To><Type>Directory</Type><Rule>CopyAlways</Rule></UpgradeCopy>")).Descendants("UpgradeComponent"));
             manifest.Save(Path.Combine(dist, "UpgradeManifest.xml"));
 
             using (AnsweredMain main = new AnsweredMain())
