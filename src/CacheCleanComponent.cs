@@ -186,6 +186,10 @@ namespace PatchProgram
                     throw new Exception(svcname + " failed to start");
 
                 }
+                finally
+                {
+                    sc.Dispose();
+                }
 
 
                 ProgressUpdate(80, "DbArchive Cache Clean Install");

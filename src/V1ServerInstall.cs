@@ -109,7 +109,7 @@ namespace PatchProgram
                 SelectQuery selQuery = new SelectQuery(String.Format("select name, displayname, description, startname, startmode, state, status, processid, pathname from Win32_Service where name = '{0}'", escapedName));
                 using (ManagementObjectSearcher searchObject = new ManagementObjectSearcher(selQuery))
                 {
-                    ManagementObjectCollection queryCollection = searchObject.Get();
+                    using (ManagementObjectCollection queryCollection = searchObject.Get())
                     foreach (ManagementObject thisObject in queryCollection)
                     {
                         if (i == 0)

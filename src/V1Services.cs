@@ -45,11 +45,10 @@ namespace PatchProgram
             else if (compName.Equals("DbArchiveCacheClean", StringComparison.OrdinalIgnoreCase))
             {
                 // Both cache-clean names share the CacheClean install, so the service is chosen by
-                // name. This comparison is exact and case-sensitive: "dbarchivecacheclean" passes
-                // the outer test but only matches a service named exactly that.
+                // name, ignoring case as service names do.
                 foreach (ServiceInfo si in m_cachecleaners.Services)
                 {
-                    if (si.Name == compName) return si;
+                    if (string.Equals(si.Name, compName, StringComparison.OrdinalIgnoreCase)) return si;
                 }
 
 
@@ -58,18 +57,18 @@ namespace PatchProgram
             {
                 foreach (ServiceInfo si in m_cachecleaners.Services)
                 {
-                    if (si.Name == compName) return si;
+                    if (string.Equals(si.Name, compName, StringComparison.OrdinalIgnoreCase)) return si;
                 }
 
             }
             else if (compName.Equals("DbCapturePDFFileWatcher", StringComparison.OrdinalIgnoreCase))
             {
 
-                // These five names all share the DbCheck install. Each picks its own service by an
-                // exact, case-sensitive name match.
+                // These five names all share the DbCheck install. Each picks its own service by
+                // name, ignoring case.
                 foreach (ServiceInfo si in m_dbchecks.Services)
                 {
-                    if (si.Name == compName)
+                    if (string.Equals(si.Name, compName, StringComparison.OrdinalIgnoreCase))
                         return si;
                 }
 
@@ -78,7 +77,7 @@ namespace PatchProgram
             {
                 foreach (ServiceInfo si in m_dbchecks.Services)
                 {
-                    if (si.Name == compName)
+                    if (string.Equals(si.Name, compName, StringComparison.OrdinalIgnoreCase))
                         return si;
                 }
 
@@ -87,7 +86,7 @@ namespace PatchProgram
             {
                 foreach (ServiceInfo si in m_dbchecks.Services)
                 {
-                    if (si.Name == compName)
+                    if (string.Equals(si.Name, compName, StringComparison.OrdinalIgnoreCase))
                         return si;
                 }
 
@@ -96,7 +95,7 @@ namespace PatchProgram
             {
                 foreach (ServiceInfo si in m_dbchecks.Services)
                 {
-                    if (si.Name == compName)
+                    if (string.Equals(si.Name, compName, StringComparison.OrdinalIgnoreCase))
                         return si;
                 }
 
@@ -105,7 +104,7 @@ namespace PatchProgram
             {
                 foreach (ServiceInfo si in m_dbchecks.Services)
                 {
-                    if (si.Name == compName)
+                    if (string.Equals(si.Name, compName, StringComparison.OrdinalIgnoreCase))
                         return si;
                 }
 
