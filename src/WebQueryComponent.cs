@@ -42,7 +42,7 @@ namespace PatchProgram
         public string issarchivetag = string.Empty;
         public string loginport = string.Empty;
         public string loginserver = string.Empty;
-        public string portnum = string.Empty;
+        public string portnum = "8081";
         public string server = string.Empty; //Something like http://<machinename>:<port> or https://etc.
         public string serverlink = string.Empty;
         public string servertype = string.Empty;
