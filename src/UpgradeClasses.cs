@@ -264,8 +264,6 @@ namespace PatchProgram
                 try
                 {
                     Process process = new Process();
-                    System.Diagnostics.ProcessStartInfo startInfo = process.StartInfo;
-                    
                 process.StartInfo.FileName = "c:\\windows\\system32\\msiexec";
                     process.StartInfo.Arguments = args;
                     // CreateNoWindow is honored only when UseShellExecute is false.
@@ -512,8 +510,6 @@ namespace PatchProgram
                     if (File.Exists(source))
                     {
 
-                        FileVersionInfo fv = null;
-
                         string errmsg = "";
 
                         LogMessageGenerated(string.Format("About to execute {0}", source));
@@ -646,14 +642,14 @@ namespace PatchProgram
                 }
             }
             /// <summary>
-            /// isSuccessful is set when any file or subfolder fails to copy, and the method returns
+            /// hasFailed is set when any file or subfolder fails to copy, and the method returns
             /// its negation, so true means everything copied. Existing files in the target are
             /// overwritten. A failure does not stop the walk, and the remaining files are still
             /// attempted.
             /// </summary>
             public static bool CopyAll(DirectoryInfo diSource, DirectoryInfo diTarget)
             {
-                bool isSuccessful = false;
+                bool hasFailed = false;
                 if (!Directory.Exists(diTarget.FullName))
                 {
                     try
@@ -676,7 +672,7 @@ namespace PatchProgram
                     }
                     catch
                     {
-                        isSuccessful = true;
+                        hasFailed = true;
                     }
                 }
 
@@ -686,14 +682,14 @@ namespace PatchProgram
                     {
                         DirectoryInfo nextTargetSubDir = diTarget.CreateSubdirectory(diSourceSubDir.Name);
                         if (!CopyAll(diSourceSubDir, nextTargetSubDir))
-                            isSuccessful = true;
+                            hasFailed = true;
                     }
                     catch
                     {
-                        isSuccessful = true;
+                        hasFailed = true;
                     }
                 }
-                return (!isSuccessful);
+                return (!hasFailed);
             }
             /// <summary>
             /// Subfolders are removed recursively first, then files, then the now-empty folder
@@ -733,9 +729,9 @@ namespace PatchProgram
 
                     if (files != null)
                     {
-                        foreach (string ff in files)
+                        foreach (string file in files)
                         {
-                            File.Delete(ff);
+                            File.Delete(file);
                         }
                     }
 
