@@ -51,7 +51,6 @@ namespace PatchProgram
         {
 
 
-            string serverhome = CoreComponents.global_server.homeDIR;
             string iniconfigfile = homeDIR + @"\dbarchivecacheclean.ini";
             string msg = "";
             string svcdesc = "DbArchive Cache Cleaner";
@@ -107,21 +106,21 @@ namespace PatchProgram
 
                 }
 
-                string chkdir = homeDIR + @"\cache";
-                if (!Directory.Exists(chkdir))
+                string cachedir = homeDIR + @"\cache";
+                if (!Directory.Exists(cachedir))
                 {
                     AddProgressMessage("DbArchive cache folder could not be accessed.");
                     throw new Exception("DbArchive cache folder could not be accessed.");
 
                 }
 
-                string cfile = chkdir + @"\cclean.txt";
+                string markerfile = cachedir + @"\cclean.txt";
 
                 try
                 { 
                 // Writing an empty marker file proves the cache folder is writable before the
                 // service is set up.
-                File.WriteAllText(cfile, string.Empty);
+                File.WriteAllText(markerfile, string.Empty);
                 }
                 catch
                 {
@@ -139,7 +138,7 @@ namespace PatchProgram
 
                 // The ini file must exist before the service is installed, because its path is
                 // handed to the service as its configuration.
-                if (!WriteIni(iniconfigfile, chkdir))
+                if (!WriteIni(iniconfigfile, cachedir))
                 {
                     throw new Exception("Failed to write " + iniconfigfile);
                 }
@@ -289,11 +288,11 @@ namespace PatchProgram
 
                 if (!string.IsNullOrEmpty(e.ArchivePollTime))
                 {
-                    archivepurge = CommonFunctions.GetIntervalValue(e.ArchivePollTime.ToString());
+                    archivepurge = CommonFunctions.GetIntervalValue(e.ArchivePollTime);
                 }
                 if (!string.IsNullOrEmpty(e.ArchiveMaxAge))
                 {
-                    archivefileage = CommonFunctions.GetIntervalValue(e.ArchiveMaxAge.ToString());
+                    archivefileage = CommonFunctions.GetIntervalValue(e.ArchiveMaxAge);
                 }
                 // Only the first CacheClean node is read.
                 break;

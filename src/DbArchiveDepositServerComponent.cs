@@ -245,10 +245,10 @@ namespace PatchProgram {
                         select new {
                             dbarchive = (string)r.Element("ArchiveFolder") ?? "",
                             port = (string)r.Element("ArchiveWritePort") ?? "",
-                            usrnm = (string)r.Element("ArchiveUsername") ?? "",
-                            usrpwd = (string)r.Element("ArchivePassword") ?? "",
+                            username = (string)r.Element("ArchiveUsername") ?? "",
+                            password = (string)r.Element("ArchivePassword") ?? "",
                             depositdir = (string)r.Element("DepositFolder") ?? "",
-                            pollintvl = (string)r.Element("PollTime") ?? ""
+                            polltime = (string)r.Element("PollTime") ?? ""
                         };
             // Only the first DbaDepServer element is read, because of the break below. An empty or
             // missing value leaves the current field value in place rather than clearing it.
@@ -256,18 +256,18 @@ namespace PatchProgram {
                 if (!string.IsNullOrEmpty(d.port)) {
                     this.dbarchiveport = d.port;
                 }
-                if (!string.IsNullOrEmpty(d.usrnm)) {
-                    this.dbauser = d.usrnm;
+                if (!string.IsNullOrEmpty(d.username)) {
+                    this.dbauser = d.username;
                 }
-                if (!string.IsNullOrEmpty(d.usrpwd)) {
-                    this.dbapwd = d.usrpwd;
+                if (!string.IsNullOrEmpty(d.password)) {
+                    this.dbapwd = d.password;
                 }
                 if (!string.IsNullOrEmpty(d.depositdir)) {
                     this.depositdir = d.depositdir;
                 }
-                if (!string.IsNullOrEmpty(d.pollintvl)) {
+                if (!string.IsNullOrEmpty(d.polltime)) {
                     // int.Parse throws on a non-numeric interval. Nothing here catches it.
-                    this.pollTime = int.Parse(d.pollintvl);
+                    this.pollTime = int.Parse(d.polltime);
                 }
 
                 break;

@@ -58,18 +58,15 @@ namespace PatchProgram
         {
             string _filepath = homeDIR + @"\dbarchive.ini";
             string _backupfilepath = homeDIR + @"\dbarchive.ini.prefts";
-            string _commandline = "";
+            string _errormessage = "";
             string _servicename = "DbArchive FTS Indexing Server";
             string _serviceexe = homeDIR + @"\dbftsiserver.exe";
             string _servicealias = "DbFTSIServer";
             string _serviceiniparam = _filepath;
-            string _servicestartuptype = "automatic";
             string _servicedescription = "DbArchive full text indexing server.";
             // Single throws unless exactly one Installed element sits under ArchiveFTS, and this
             // runs before the early returns, so even an unselected component needs that node.
             XElement _element = updatedoc.Descendants("ArchiveFTS").Descendants("Installed").Single();
-
-            string fsserviceexepath = CoreComponents.global_server.homeDIR;
 
             // Unselected, unavailable or already installed components count as success so the
             // caller carries on with the other components.
@@ -197,7 +194,7 @@ namespace PatchProgram
 
                 // The service is given the INI path as its parameter, so the INI must be written
                 // before this call.
-                if (!CommonFunctions.InstallV1Service(_serviceexe, _servicealias, _servicename, _servicedescription, _serviceiniparam, ref _commandline))
+                if (!CommonFunctions.InstallV1Service(_serviceexe, _servicealias, _servicename, _servicedescription, _serviceiniparam, ref _errormessage))
                 {
                     AddProgressMessage("Failed to install " + _servicealias);
                     throw new Exception("Failed to install " + _servicealias);
@@ -293,7 +290,7 @@ namespace PatchProgram
             iniFile.SaveSetting("FTS", "USERNAME", CommonFunctions.Quote(dbluname));
             iniFile.SaveSetting("FTS", "PASSWORD", CommonFunctions.Quote(dblpwd));
             iniFile.SaveSetting("FTS", "SERVER", CommonFunctions.Quote(servername));
-            iniFile.SaveSetting("FTS", "PORT", dbarchiveport.ToString());
+            iniFile.SaveSetting("FTS", "PORT", dbarchiveport);
             iniFile.SaveSetting("FTS", "POLLTIME", "5");
             // The OCR command and serial file paths come from the archive server's home directory,
             // not this component's.
@@ -322,19 +319,19 @@ namespace PatchProgram
         {
             // The service name is the fixed prefix plus the port, so an empty port looks for
             // "DbCSArchiveServer-".
-            string strfirst = "DbCSArchiveServer-" + strport;
-            ServiceInfo svr3 = GetService(strfirst);
+            string servicename = "DbCSArchiveServer-" + strport;
+            ServiceInfo service = GetService(servicename);
 
-            if (svr3 == null)
+            if (service == null)
             {
-                AddProgressMessage("Service " + strfirst + " has not been installed");
+                AddProgressMessage("Service " + servicename + " has not been installed");
                 return false;
             }
 
             // The state text is compared in upper case, so "Running" and "RUNNING" both pass.
-            if (svr3.State.ToUpper() != "RUNNING")
+            if (service.State.ToUpper() != "RUNNING")
             {
-                AddProgressMessage("Service " + strfirst + " is not running");
+                AddProgressMessage("Service " + servicename + " is not running");
                 return false;
             }
 
