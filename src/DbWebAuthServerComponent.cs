@@ -74,8 +74,7 @@ namespace PatchProgram
 
                 try
                 {
-                    RegistryKey archsettings = null;
-                    archsettings = Registry.CurrentUser.CreateSubKey(@"SOFTWARE\ExampleSoft\iManager\Settings");
+                    RegistryKey archsettings = Registry.CurrentUser.CreateSubKey(@"SOFTWARE\ExampleSoft\iManager\Settings");
                     archsettings.Close();
                     // Existing files are overwritten, so a rerun restores the page template with
                     // its empty placeholders before they are filled again.
@@ -96,48 +95,39 @@ namespace PatchProgram
 
                 AddProgressMessage("Apply WebAuth settings...");
 
-                string iii = documentroot + @"\DbWebAuth.html";
+                string page = documentroot + @"\DbWebAuth.html";
                 // Each replacement only matches an attribute still holding value="", so a page
                 // that is already filled is left unchanged. With the defaults, AuthPort is filled
                 // from 31420 and ArchivePort from 31417.
-                File.WriteAllText(iii, File.ReadAllText(iii).Replace("\"AuthServer\" value=\"\"", "\"AuthServer\" value=" + CommonFunctions.Quote(authserver)));
-                iii = documentroot + @"\DbWebAuth.html";
-                File.WriteAllText(iii, File.ReadAllText(iii).Replace("\"AuthPort\" value=\"\"", "\"AuthPort\" value=" + CommonFunctions.Quote(authport.ToString())));
-                iii = documentroot + @"\DbWebAuth.html";
+                File.WriteAllText(page, File.ReadAllText(page).Replace("\"AuthServer\" value=\"\"", "\"AuthServer\" value=" + CommonFunctions.Quote(authserver)));
+                File.WriteAllText(page, File.ReadAllText(page).Replace("\"AuthPort\" value=\"\"", "\"AuthPort\" value=" + CommonFunctions.Quote(authport.ToString())));
                 // ArchiveServer is filled from webautharchiveserver, AuthServer from authserver.
-                File.WriteAllText(iii, File.ReadAllText(iii).Replace("\"ArchiveServer\" value=\"\"", "\"ArchiveServer\" value=" + CommonFunctions.Quote(webautharchiveserver)));
-                iii = documentroot + @"\DbWebAuth.html";
-                File.WriteAllText(iii, File.ReadAllText(iii).Replace("\"ArchivePort\" value=\"\"", "\"ArchivePort\" value=" + CommonFunctions.Quote(archiveport.ToString())));
+                File.WriteAllText(page, File.ReadAllText(page).Replace("\"ArchiveServer\" value=\"\"", "\"ArchiveServer\" value=" + CommonFunctions.Quote(webautharchiveserver)));
+                File.WriteAllText(page, File.ReadAllText(page).Replace("\"ArchivePort\" value=\"\"", "\"ArchivePort\" value=" + CommonFunctions.Quote(archiveport.ToString())));
                 // The three flags are written as the literal strings TRUE or FALSE.
                 if (straightuseredit)
                 {
-                    iii = documentroot + @"\DbWebAuth.html";
-                    File.WriteAllText(iii, File.ReadAllText(iii).Replace("\"AutoEdit\" value=\"\"", "\"AutoEdit\" value=\"TRUE\""));
+                    File.WriteAllText(page, File.ReadAllText(page).Replace("\"AutoEdit\" value=\"\"", "\"AutoEdit\" value=\"TRUE\""));
                 }
                 else
                 {
-                    iii = documentroot + @"\DbWebAuth.html";
-                    File.WriteAllText(iii, File.ReadAllText(iii).Replace("\"AutoEdit\" value=\"\"", "\"AutoEdit\" value=\"FALSE\""));
+                    File.WriteAllText(page, File.ReadAllText(page).Replace("\"AutoEdit\" value=\"\"", "\"AutoEdit\" value=\"FALSE\""));
                 }
                 if (disablefsec)
                 {
-                    iii = documentroot + @"\DbWebAuth.html";
-                    File.WriteAllText(iii, File.ReadAllText(iii).Replace("\"DisableFSEC\" value=\"\"", "\"DisableFSEC\" value=\"TRUE\""));
+                    File.WriteAllText(page, File.ReadAllText(page).Replace("\"DisableFSEC\" value=\"\"", "\"DisableFSEC\" value=\"TRUE\""));
                 }
                 else
                 {
-                    iii = documentroot + @"\DbWebAuth.html";
-                    File.WriteAllText(iii, File.ReadAllText(iii).Replace("\"DisableFSEC\" value=\"\"", "\"DisableFSEC\" value=\"FALSE\""));
+                    File.WriteAllText(page, File.ReadAllText(page).Replace("\"DisableFSEC\" value=\"\"", "\"DisableFSEC\" value=\"FALSE\""));
                 }
                 if (disableconfig)
                 {
-                    iii = documentroot + @"\DbWebAuth.html";
-                    File.WriteAllText(iii, File.ReadAllText(iii).Replace("\"DisableConfig\" value=\"\"", "\"DisableConfig\" value=\"TRUE\""));
+                    File.WriteAllText(page, File.ReadAllText(page).Replace("\"DisableConfig\" value=\"\"", "\"DisableConfig\" value=\"TRUE\""));
                 }
                 else
                 {
-                    iii = documentroot + @"\DbWebAuth.html";
-                    File.WriteAllText(iii, File.ReadAllText(iii).Replace("\"DisableConfig\" value=\"\"", "\"DisableConfig\" value=\"FALSE\""));
+                    File.WriteAllText(page, File.ReadAllText(page).Replace("\"DisableConfig\" value=\"\"", "\"DisableConfig\" value=\"FALSE\""));
                 }
 
                 AddProgressMessage("DbWebAuth installed successfully");

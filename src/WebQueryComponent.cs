@@ -151,8 +151,6 @@ namespace PatchProgram
                     {
                         Thread.Sleep(300);
                         string filename = homeDir + @"\iissetup.bat";
-                        int i;
-
                         // The first line makes cscript the default script host so iisweb.vbs runs
                         // in the console. Both paths are quoted so a site path or name with spaces
                         // stays one argument.
@@ -165,7 +163,7 @@ namespace PatchProgram
                         try
                         {
                             StreamWriter sw = new StreamWriter(filename);
-                            for (i = 0; i < data.Length; i++)
+                            for (int i = 0; i < data.Length; i++)
                             {
                                 sw.WriteLine(data[i]);
                             }
@@ -288,14 +286,13 @@ namespace PatchProgram
                     // The file is removed whether or not the backup copy worked.
                     CommonFunctions.TryDeleteFile(inetpublocation + "\\wwwroot\\" + webname + @"\DbWebQ.ini");
 
-                    string filedoc = inetpublocation + "\\wwwroot\\" + webname + @"\DbWebQ.ini";
-                    int j = 0;
+                    string dbwebqini = inetpublocation + "\\wwwroot\\" + webname + @"\DbWebQ.ini";
 
 
                     // Full contents of the IIS DbWebQ.ini. URLs are relative to the site root,
                     // e.g. webname "dbwebq" gives "/dbwebq/dbwebq.exe". The final empty string
                     // leaves a trailing blank line.
-                    string[] string_array = 
+                    string[] inilines = 
                     {
                         "[SETTINGS]",
                         "DbLoginServerName=" + loginserver,
@@ -326,12 +323,10 @@ namespace PatchProgram
 
                     try
                     {
-                        StreamWriter sw = new StreamWriter(filedoc);
-                        j = 0;
-
-                        for (j = 0; j < string_array.Length; j++)
+                        StreamWriter sw = new StreamWriter(dbwebqini);
+                        for (int j = 0; j < inilines.Length; j++)
                         {
-                            sw.WriteLine(string_array[j]);
+                            sw.WriteLine(inilines[j]);
                         }
                         Thread.Sleep(400);
                         sw.Close();
@@ -339,9 +334,9 @@ namespace PatchProgram
                     catch
                     {
 
-                        CoreComponent.AddProgressMessage("Failed to write " + filedoc);
+                        CoreComponent.AddProgressMessage("Failed to write " + dbwebqini);
                         // Failing to write the ini is fatal and goes to the outer catch.
-                        throw new Exception("Failed to write " + filedoc);
+                        throw new Exception("Failed to write " + dbwebqini);
                     }
 
 
@@ -350,31 +345,29 @@ namespace PatchProgram
                     CoreComponent.AddProgressMessage("Adding web service extension to " + homeDir + @"\iiswse.bat");
                     Thread.Sleep(300);
 
-                    string path1 = homeDir + @"\iiswse.bat";
-                    int k = 0;
+                    string wsebatchfile = homeDir + @"\iiswse.bat";
                     // Registers DbWebQ.exe as an allowed web service extension; the path is quoted
                     // for spaces.
-                    string file_string = "iisext /AddFile " + (inetpublocation + "\\wwwroot\\" + webname + @"\DbWebQ.exe").Quote() + " 1 dbwebq 0 dbwebq";
-                    string[] string_array1 =
+                    string addfilecommand = "iisext /AddFile " + (inetpublocation + "\\wwwroot\\" + webname + @"\DbWebQ.exe").Quote() + " 1 dbwebq 0 dbwebq";
+                    string[] wselines =
                     {
-                        file_string
+                        addfilecommand
                     };
 
 
                     try
                     {
-                        StreamWriter sw = new StreamWriter(path1);
-                        k = 0;
-                        for (k = 0; k < string_array1.Length; k++)
+                        StreamWriter sw = new StreamWriter(wsebatchfile);
+                        for (int k = 0; k < wselines.Length; k++)
                         {
-                            sw.WriteLine(string_array1[k]);
+                            sw.WriteLine(wselines[k]);
                         }
                         sw.Close();
                     }
                     catch
                     {
 
-                        CoreComponent.AddProgressMessage("Failed to write " + path1);
+                        CoreComponent.AddProgressMessage("Failed to write " + wsebatchfile);
                     }
 
 
