@@ -53,11 +53,11 @@ namespace PatchProgram
             // initial value when InstallClient is called.
             InstallClient(installation, homeDIR, internalname);
 
-            string p = Environment.GetFolderPath(Environment.SpecialFolder.ProgramFiles);
+            string programfiles = Environment.GetFolderPath(Environment.SpecialFolder.ProgramFiles);
 
            // homeDIR is reset to the Program Files folder after the install, so only the progress
            // messages use the new value.
-           homeDIR = p + @"\JALVERIA\DbCapture Util\";
+           homeDIR = programfiles + @"\JALVERIA\DbCapture Util\";
 
            installedapps = DisplayInstalledApplications();
 

@@ -60,14 +60,14 @@ namespace PatchProgram
             //first check to determine whether we are on a 32 or 64 bit machine
             bool bis64bit = false;
             bool bisTS = false;
-            bool bHasErrors = false;
+            bool bInstallTS = false;
 
             // The ref flag is used as the terminal server answer only when the query returns a
             // positive value. Otherwise bisTS stays false and a workstation (XP) MSI is chosen.
-            int objectResult = v1OSQuery.PDRVSelectIsTS(ref bHasErrors);
-            if (objectResult > 0)
+            int tsQueryResult = v1OSQuery.PDRVSelectIsTS(ref bInstallTS);
+            if (tsQueryResult > 0)
             {
-                bisTS = bHasErrors;
+                bisTS = bInstallTS;
             }
     
             bis64bit = v1OSQuery.Is64BitOSFromX86CompiledApp();

@@ -84,8 +84,8 @@ namespace PatchProgram
             // PROCESSOR_ARCHITECTURE follows the process bitness. A 32-bit process on 64-bit
             // Windows sees x86, so this is true only in a 64-bit process. If the variable is not
             // set, ToUpper throws.
-            string myPath = Environment.GetEnvironmentVariable("PROCESSOR_ARCHITECTURE");
-            return myPath.ToUpper().Contains("AMD64");
+            string architecture = Environment.GetEnvironmentVariable("PROCESSOR_ARCHITECTURE");
+            return architecture.ToUpper().Contains("AMD64");
         }
 
 
