@@ -186,12 +186,12 @@ namespace PatchProgram
                 {
 
                     Extension.ToLog("PreConfig_Shown checking for file exist");
-                    bool chks;
+                    bool styleexists;
 
-                    chks = System.IO.File.Exists(@"C:\Program Files\Common Files\ElviRa Shared\Styles\Current\forms.vssf");
+                    styleexists = System.IO.File.Exists(@"C:\Program Files\Common Files\ElviRa Shared\Styles\Current\forms.vssf");
                     // The copy runs only when forms.vssf is missing from the Current style folder.
                     // An existing file is left in place.
-                    if (chks != true)
+                    if (styleexists != true)
                     {
                         Extension.ToLog("PreConfig_Shown Copying File ");
                         string currdir;
@@ -224,7 +224,7 @@ namespace PatchProgram
                     System.Threading.Thread.Sleep(1000);
 
                 }
-                catch (Exception excptn) { Extension.ToLog("Error :PreConfig_Shown  Failed" + excptn.Message); }
+                catch (Exception ex) { Extension.ToLog("Error :PreConfig_Shown  Failed" + ex.Message); }
 
 
                 ProgressBar1.Value = 65;
@@ -257,10 +257,10 @@ namespace PatchProgram
                     Extension.ToLog("PreConfig_Shown else section execution");
 
 
-                    bool chks;
+                    bool styleexists;
 
-                    chks = System.IO.File.Exists(@"C:\Program Files (x86)\Common Files\ElviRa Shared\Styles\Current\forms.vssf");
-                    if (chks != true)
+                    styleexists = System.IO.File.Exists(@"C:\Program Files (x86)\Common Files\ElviRa Shared\Styles\Current\forms.vssf");
+                    if (styleexists != true)
                     {
                         string currdir;
                         currdir = System.Environment.CurrentDirectory;
@@ -288,7 +288,7 @@ namespace PatchProgram
                     System.Threading.Thread.Sleep(1000);
 
                 }
-                catch (Exception excptn) { Extension.ToLog("Error: PreConfig_Shown failed" + excptn.Message); }
+                catch (Exception ex) { Extension.ToLog("Error: PreConfig_Shown failed" + ex.Message); }
 
                 ProgressBar1.Value = 65;
                 this.Update();

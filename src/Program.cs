@@ -29,24 +29,23 @@ namespace PatchProgram
             {
                 // Second-instance path. It loads the installed style before showing the warning,
                 // so the message box is drawn with the skin.
-                string cmnprgrmflpth = "";
-                Main HsfMain = new PatchProgram.Main();
-                if (HsfMain.GetOSArchitecture().Contains("64"))
+                string commonfilespath = "";
+                Main mainform = new PatchProgram.Main();
+                if (mainform.GetOSArchitecture().Contains("64"))
                 {
                     // On a 64-bit OS the shared style files are under Program Files (x86)\Common
                     // Files. Preconfig writes them to the same place.
-                    cmnprgrmflpth = Environment.GetEnvironmentVariable("ProgramFiles(x86)") + "\\Common Files";
+                    commonfilespath = Environment.GetEnvironmentVariable("ProgramFiles(x86)") + "\\Common Files";
                 }
                 else
                 {
-                    cmnprgrmflpth = Environment.GetFolderPath(Environment.SpecialFolder.CommonProgramFiles);
+                    commonfilespath = Environment.GetFolderPath(Environment.SpecialFolder.CommonProgramFiles);
                 }
 
-                string cntrols = cmnprgrmflpth + "\\ElviRa Shared\\Styles\\Current\\Controls.isl";
-                string frms = cmnprgrmflpth + "\\ElviRa Shared\\Styles\\Current\\Forms.vssf";
+                string formsstyle = commonfilespath + "\\ElviRa Shared\\Styles\\Current\\Forms.vssf";
                 try
                 {
-                    if (System.IO.File.Exists(frms))
+                    if (System.IO.File.Exists(formsstyle))
                     {
 
                         VisualStyler visualStyler1 = new VisualStyler();
@@ -80,7 +79,7 @@ namespace PatchProgram
                             visualStyler1.TargetControls = SkinSoft.VisualStyler.TargetControls.Forms | SkinSoft.VisualStyler.TargetControls.ContainedControls;
                             visualStyler1.SkinMode = SkinMode.DirectX;
                             visualStyler1.ShadowStyle = ShadowStyle.DropShadow;
-                            visualStyler1.LoadVisualStyle(frms);
+                            visualStyler1.LoadVisualStyle(formsstyle);
                         }
                         else
                         {

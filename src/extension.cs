@@ -14,13 +14,13 @@ namespace PatchProgram
         /// </summary>
         public static void ToLog(this string Content)
         {
-            using (RegistryKey rsrc = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\WOW6432Node\EDMR13"))
+            using (RegistryKey key = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\WOW6432Node\EDMR13"))
             {
                 string LogPath = string.Empty;
-                if (rsrc != null)
+                if (key != null)
                 {
                     
-                    object ServerPath = rsrc.GetValue("Serverpath");
+                    object ServerPath = key.GetValue("Serverpath");
                     if (ServerPath != null)
                     {
                         LogPath = ServerPath.ToString() + @"\Logs";
@@ -32,14 +32,14 @@ namespace PatchProgram
                         // accepts.
                         LogPath = Path.GetTempPath() + @"\Logs";
                     }
-                    bool exists = Directory.Exists(LogPath.ToString());
+                    bool exists = Directory.Exists(LogPath);
                     if (!exists)
                     {
-                        Directory.CreateDirectory(LogPath.ToString());
+                        Directory.CreateDirectory(LogPath);
                     }
                     // One file per day, named from the MM_dd_yyyy format. Each line's timestamp
                     // uses 12-hour hh with an AM/PM marker.
-                    string LogFile = LogPath.ToString() + @"\PatchProgram_" + DateTime.Now.ToString("MM_dd_yyyy") + ".log";
+                    string LogFile = LogPath + @"\PatchProgram_" + DateTime.Now.ToString("MM_dd_yyyy") + ".log";
                     string LogFormat = "[" + DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss:tt") + "] ";
                     if (!File.Exists(LogFile))
                     {
