@@ -11,9 +11,6 @@ namespace PatchProgram
     public class CapExportClient : CoreComponent
     {
 
-        /// <summary>
-        /// Available is written from selected, the same as in the other client components.
-        /// </summary>
         public bool GenerateClientXML()
         {
             updatedoc.Element("iManager").Element("ClientComponent").Add(new XElement(internalname, new XElement("Selected", selected), new XElement("Available", available), new XElement("Installed", installed)));

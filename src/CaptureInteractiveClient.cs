@@ -12,8 +12,7 @@ namespace PatchProgram
     {
 
         /// <summary>
-        /// Writes the Selected, Available and Installed state under ClientComponent; Available
-        /// takes its value from selected.
+        /// Writes the Selected, Available and Installed state under ClientComponent.
         /// </summary>
         public bool GenerateClientXML()
         {
